@@ -1,0 +1,7 @@
+namespace Daltatra.CaravanCore
+{
+	public static class Constants
+	{
+		public const string HealthChecksEndpoint = "/health";
+	}
+}
