@@ -13,7 +13,7 @@ namespace Daltatra.CaravanCore.Extensions
                 diff += 7;
             }
 #pragma warning disable S3200 // O framework não disponibiliza outro método.
-            return d.AddDays(-1 * diff).Date;
+            return new DateTimeOffset(d.AddDays(-1 * diff).Date, d.Offset);
 #pragma warning restore S3200
         }
 

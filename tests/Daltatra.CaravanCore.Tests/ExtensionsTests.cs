@@ -103,8 +103,8 @@ namespace Daltatra.CaravanCore.Tests
             var mondayFirst = (CultureInfo)CultureInfo.InvariantCulture.Clone();
             mondayFirst.DateTimeFormat.FirstDayOfWeek = DayOfWeek.Monday;
 
-            Assert.Equal(new DateTime(2026, 12, 13), wednesday.FirstDayOfWeek(CultureInfo.InvariantCulture).DateTime);
-            Assert.Equal(new DateTime(2026, 12, 19), wednesday.LastDayOfWeek(CultureInfo.InvariantCulture).DateTime);
+            Assert.Equal(new DateTimeOffset(2026, 12, 13, 0, 0, 0, TimeSpan.FromHours(2)), wednesday.FirstDayOfWeek(CultureInfo.InvariantCulture));
+            Assert.Equal(new DateTimeOffset(2026, 12, 19, 0, 0, 0, TimeSpan.FromHours(2)), wednesday.LastDayOfWeek(CultureInfo.InvariantCulture));
             Assert.Equal(new DateTime(2026, 12, 14), wednesday.FirstDayOfWeek(mondayFirst).DateTime);
             Assert.Equal(new DateTime(2026, 12, 20), wednesday.LastDayOfWeek(mondayFirst).DateTime);
             Assert.Equal(new DateTimeOffset(2026, 12, 16, 12, 0, 0, TimeSpan.FromHours(2)), wednesday.Midday());
